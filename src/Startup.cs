@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
 namespace APP
@@ -20,8 +21,13 @@ namespace APP
         {
             services.AddDbContext<AppDbContext>(options => options.UseSqlite(Configuration.GetConnectionString("DefaultConnection")));
             services.AddDefaultIdentity<AppUser>().AddEntityFrameworkStores<AppDbContext>();
-            // Eigenschaftsnamen wie in den Modellen (ID, name), das Grid bindet sie so
-            services.AddControllersWithViews().AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
+            // Eigenschaftsnamen wie in den Modellen (ID, name), das Grid bindet sie so;
+            // beim Einfügen schickt es "ID":null, das bleibt ungesetzt
+            services.AddControllersWithViews().AddNewtonsoftJson(options =>
+            {
+                options.SerializerSettings.ContractResolver = new DefaultContractResolver();
+                options.SerializerSettings.NullValueHandling = NullValueHandling.Ignore;
+            });
             services.AddRazorPages();
         }
 

@@ -94,7 +94,7 @@ namespace Tests
         public async Task InsertUpdateRemoveChangeTheList(string controller, string mutierer)
         {
             HttpClient client = await LoggedIn();
-            await Post(client, "/" + controller + "/Insert", "{'value':{'name':'" + tag + "a'}}");
+            await Post(client, "/" + controller + "/Insert", "{'value':{'ID':null,'name':'" + tag + "a'},'action':'insert'}");
             JToken row = (await List(client, controller))["result"].Single();
             Assert.Equal(tag + "a", (string)row["name"]);
             Assert.Equal(DateTime.Now.Date, ((DateTime)row["erstellt_am"]).Date);
@@ -151,6 +151,14 @@ namespace Tests
             Assert.Equal(new[] { "Stammdaten/", "Schulhäuser/1/Schulhaus", "Benutzer/1/User" },
                 items.Select(i => i.text + "/" + i.parentId + i.url));
             Assert.Equal("1", items[0].id);
+        }
+
+        // Jeder Aufruf liest appsettings.json neu: ohne Dateiüberwachung, deren Zahl begrenzt ist
+        [Fact]
+        public void ParametersCanBeReadAgainAndAgain()
+        {
+            for (int i = 0; i < 200; i++)
+                Assert.NotNull(new ParameterHelper().GetParameter("API"));
         }
 
         [Fact]
