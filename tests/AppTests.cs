@@ -84,6 +84,11 @@ namespace Tests
             HttpResponseMessage result = await anonymous.GetAsync("/Schulhaus");
             Assert.Equal(HttpStatusCode.Redirect, result.StatusCode);
             Assert.Equal("/Identity/Account/Login", result.Headers.Location.AbsolutePath);
+            foreach (string url in new[] { "/Schulhaus/UrlDatasource", "/Schulhaus/Insert", "/Schulhaus/Update", "/Schulhaus/Remove", "/User/UrlDatasource", "/User/Insert", "/User/Update", "/User/Remove" })
+            {
+                result = await anonymous.PostAsync(url, new StringContent("{'value':{'ID':0,'name':'" + tag + "'},'key':0}".Replace('\'', '"'), Encoding.UTF8, "application/json"));
+                Assert.Equal(HttpStatusCode.Redirect, result.StatusCode);
+            }
             await LoggedIn();
         }
 

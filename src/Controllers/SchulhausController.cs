@@ -16,6 +16,7 @@ using Syncfusion.EJ2.Base;
 
 namespace App.Controllers
 {
+    [Authorize]
     public class SchulhausController : Controller
     {
         private readonly UserManager<AppUser> _userManager;

@@ -13,6 +13,7 @@ using Syncfusion.EJ2.Base;
 
 namespace App.Controllers
 {
+    [Authorize]
     public class UserController : Controller
     {
         private readonly UserManager<AppUser> _userManager;

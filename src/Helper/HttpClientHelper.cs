@@ -41,7 +41,7 @@ namespace App.Helper
         public void CallService (string api, string key, string fnkt, Object daten)
         {
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(uri);
             client.DefaultRequestHeaders.Add("ApiKey", apikey);
 
